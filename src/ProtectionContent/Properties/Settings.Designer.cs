@@ -1,0 +1,13 @@
+using System.CodeDom.Compiler;
+using System.Configuration;
+
+namespace ProtectionContent.Properties
+{
+  [GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9.0.0")]
+  internal sealed class Settings : ApplicationSettingsBase
+  {
+    private static Settings defaultInstance = ((Settings) SettingsBase.Synchronized((SettingsBase) new Settings()));
+
+    public static Settings Default => Settings.defaultInstance;
+  }
+}
