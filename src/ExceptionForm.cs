@@ -22,6 +22,11 @@ public sealed class ExceptionForm : Form
         this.labelStack.Text = pStackTrace;
     }
 
+    private void buttonCopy_Click(object sender, EventArgs e)
+    {
+        Clipboard.SetText(this.labelMessage.Text + Environment.NewLine + this.labelStack.Text);
+    }
+
     protected override void Dispose(bool disposing)
     {
         if (disposing && (this.components != null))
@@ -77,6 +82,7 @@ public sealed class ExceptionForm : Form
         this.buttonCopy.TabIndex = 1;
         this.buttonCopy.Text = "Copy";
         this.buttonCopy.UseVisualStyleBackColor = true;
+        this.buttonCopy.Click += new System.EventHandler(this.buttonCopy_Click);
         // 
         // ExceptionForm
         // 

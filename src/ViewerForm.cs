@@ -163,6 +163,11 @@ public sealed class ViewerForm : Form
             Thread.Sleep(100);
         }
 
+        // Records the leading bytes of user32's GetWindowDisplayAffinity, so a patched function
+        // fails the tick below.
+        MemoryPatchChecker oPatchChecker = new MemoryPatchChecker(
+            NativeMethods.GetModuleHandle("user32.dll"), "GetWindowDisplayAffinity");
+
         // https://docs.microsoft.com/en-us/dotnet/api/system.timers.timer
         System.Timers.Timer oTimer = new System.Timers.Timer(250);
         // Elapsed fires on a thread-pool thread every 250 ms. Each tick re-applies WDA_MONITOR and
@@ -176,7 +181,7 @@ public sealed class ViewerForm : Form
             NativeMethods.SetWindowDisplayAffinity(
                 this.Handle, NativeMethods.ScreenFlag.WDA_MONITOR);
             if (NativeMethods.GetWindowDisplayAffinity(this.Handle) !=
-                NativeMethods.ScreenFlag.WDA_MONITOR)
+                NativeMethods.ScreenFlag.WDA_MONITOR || oPatchChecker.IsModified())
             {
                 // Stopped before the message box, so further ticks do not raise more boxes while
                 // it waits. The process then exits with code -2000.
