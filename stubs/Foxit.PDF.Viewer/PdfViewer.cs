@@ -52,7 +52,6 @@ namespace Foxit.PDF.Viewer
 
   public sealed class PagePrintingEventArgs : EventArgs
   {
-    public int PageIndex { get; set; }
     public bool CancelPrintingPage { get; set; }
   }
 
@@ -134,7 +133,7 @@ namespace Foxit.PDF.Viewer
         return;
       for (int i = 0; i < document.PageTexts.Count; i++)
       {
-        PagePrintingEventArgs pageArgs = new PagePrintingEventArgs { PageIndex = i };
+        PagePrintingEventArgs pageArgs = new PagePrintingEventArgs();
         PagePrinting?.Invoke(this, pageArgs);
         if (!pageArgs.CancelPrintingPage)
           PrintedPages++;

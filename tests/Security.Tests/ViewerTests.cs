@@ -2,7 +2,6 @@
 // header in licenseData, the update check against the test's server, then ViewerForm.
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
