@@ -16,9 +16,7 @@ public sealed class CompressionHelper2
 
   public static string DecompressToString(byte[] data)
   {
-    // Skips the first two bytes of the input before deflate decoding; input shorter than two bytes
-    // makes the MemoryStream constructor throw.
-    using (MemoryStream memoryStream = new MemoryStream(data, 2, data.Length - 2))
+    using (MemoryStream memoryStream = new MemoryStream(data))
     {
       using (DeflateStream deflateStream = new DeflateStream((Stream) memoryStream, CompressionMode.Decompress))
       {

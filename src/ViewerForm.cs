@@ -75,17 +75,17 @@ public sealed class ViewerForm : Form
     }
     protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
     {
-        // Tests bits rather than equality, so extra modifiers such as Shift still match. Returning
-        // true swallows the key so the viewer never receives it.
-        if ((keyData & Keys.Control) == Keys.Control && (keyData & Keys.P) == Keys.P)
+        // Tests the Control bit and the key code, so extra modifiers such as Shift still match.
+        // Returning true swallows the key so the viewer never receives it.
+        if ((keyData & Keys.Control) == Keys.Control && (keyData & Keys.KeyCode) == Keys.P)
         {
             return true;
         }
-        else if ((keyData & Keys.Control) == Keys.Control && (keyData & Keys.A) == Keys.A)
+        else if ((keyData & Keys.Control) == Keys.Control && (keyData & Keys.KeyCode) == Keys.A)
         {
             return true;
         }
-        else if ((keyData & Keys.Control) == Keys.Control && (keyData & Keys.C) == Keys.C)
+        else if ((keyData & Keys.Control) == Keys.Control && (keyData & Keys.KeyCode) == Keys.C)
         {
             return true;
         }

@@ -19,7 +19,9 @@ public static class WmiQuery<T> where T : DetectorBase, new()
     {
       // An exception from the mapper skips only that object, and a null result means the filter
       // rejected it.
-      foreach (ManagementObject managementObject in managementObjectSearcher.Get())
+      using (ManagementObjectCollection managementObjects = managementObjectSearcher.Get())
+      foreach (ManagementObject managementObject in managementObjects)
+      using (managementObject)
       {
         try
         {

@@ -41,9 +41,7 @@ public class CoreTests
 
     Assert.Equal(text, CompressionHelper2.DecompressFromBase64(CompressionHelper2.CompressToBase64(text)));
     Assert.Equal(text, text.CompressToBase64().DecompressFromBase64());
-    // DecompressToString reads a zlib stream: its two header bytes, then raw deflate.
-    byte[] zlib = new byte[] { 0x78, 0x9C }.Concat(CompressionHelper2.CompressString(text)).ToArray();
-    Assert.Equal(text, CompressionHelper2.DecompressToString(zlib));
+    Assert.Equal(text, CompressionHelper2.DecompressToString(CompressionHelper2.CompressString(text)));
   }
 
   internal static XmlElement Fingerprint()

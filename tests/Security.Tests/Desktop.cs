@@ -21,6 +21,13 @@ internal sealed class Desktop : IDisposable
   [DllImport("libX11")] private static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, long[] xevent);
   [DllImport("libX11")] private static extern int XFlush(IntPtr display);
   [DllImport("libX11")] private static extern int XFree(IntPtr data);
+  [DllImport("libX11")] private static extern IntPtr XSetErrorHandler(XErrorHandler handler);
+
+  private delegate int XErrorHandler(IntPtr display, IntPtr error);
+
+  // A window may close between listing and reading it. Xlib's own handler would end the test
+  // process on the error that gives, so the error is ignored and the window skipped.
+  private static readonly XErrorHandler ignoreErrors = (display, error) => 0;
 
   private readonly IntPtr display = XOpenDisplay(IntPtr.Zero);
   private readonly Process process;
@@ -29,6 +36,7 @@ internal sealed class Desktop : IDisposable
   /// <summary>Starts Security.exe from the test output with the arguments and extra environment.</summary>
   public Desktop(string[] args, params string[] environment)
   {
+    XSetErrorHandler(ignoreErrors);
     ProcessStartInfo start = new ProcessStartInfo("mono", "Security.exe " + string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\"")))
     {
       WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
@@ -87,8 +95,7 @@ internal sealed class Desktop : IDisposable
   {
     IntPtr type, items, after, data;
     int format;
-    XGetWindowProperty(display, window, XInternAtom(display, "_NET_WM_NAME", false), IntPtr.Zero, (IntPtr) 1024, false, IntPtr.Zero, out type, out format, out items, out after, out data);
-    if (data == IntPtr.Zero)
+    if (XGetWindowProperty(display, window, XInternAtom(display, "_NET_WM_NAME", false), IntPtr.Zero, (IntPtr) 1024, false, IntPtr.Zero, out type, out format, out items, out after, out data) != 0 || data == IntPtr.Zero)
       return null;
     byte[] bytes = new byte[(int) items];
     Marshal.Copy(data, bytes, 0, bytes.Length);

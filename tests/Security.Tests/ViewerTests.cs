@@ -88,7 +88,8 @@ public class ViewerTests : IDisposable
     MethodInfo processCmdKey = typeof(ViewerForm).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance);
     foreach (Keys keys in new[] { Keys.Control | Keys.P, Keys.Control | Keys.A, Keys.Control | Keys.C })
       Assert.True((bool) processCmdKey.Invoke(form, new object[] { new Message(), keys }), keys + " reached the viewer");
-    Assert.False((bool) processCmdKey.Invoke(form, new object[] { new Message(), Keys.Down }));
+    foreach (Keys keys in new[] { Keys.Down, Keys.Control | Keys.Q })
+      Assert.False((bool) processCmdKey.Invoke(form, new object[] { new Message(), keys }), keys + " was swallowed");
   }
 
   [Fact]
