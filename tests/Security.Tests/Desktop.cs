@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -108,6 +109,14 @@ internal sealed class Desktop : IDisposable
   {
     Run("xdotool", "windowfocus --sync " + window);
     Run("xdotool", string.Join(" ", Array.ConvertAll(args, a => "'" + a + "'")));
+  }
+
+  /// <summary>Puts an executable at file that adds the path it was called by to marker.</summary>
+  public static void Recorder(string file, string marker)
+  {
+    Directory.CreateDirectory(Path.GetDirectoryName(file));
+    File.WriteAllText(file, "#!/bin/sh\necho \"$0\" >> '" + marker + "'\n");
+    Run("chmod", "+x '" + file + "'");
   }
 
   public static string Run(string file, string arguments)

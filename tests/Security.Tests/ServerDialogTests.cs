@@ -10,17 +10,12 @@ using Xunit;
 
 public class ServerDialogTests : ChildTests
 {
-  private string Unlicensed(Guid id) => Packed.Pack(Path.Combine(folder, "new.sec"), Packed.Pdf("Page"), ViewerTests.Key, id);
-
   [Fact]
   public void NewerVersionOffersItsDownload()
   {
     // Mono looks a shell-executed address up on PATH: an executable there records the hand-off.
     string marker = Path.Combine(folder, "opened");
-    string download = Path.Combine(folder, "bin", ProgramEntry.productInfo.GetWebsiteUrl().Replace("//", "/") + "/update");
-    Directory.CreateDirectory(Path.GetDirectoryName(download));
-    File.WriteAllText(download, "#!/bin/sh\necho \"$0\" > '" + marker + "'\n");
-    Desktop.Run("chmod", "+x '" + download + "'");
+    Desktop.Recorder(Path.Combine(folder, "bin", ProgramEntry.productInfo.GetWebsiteUrl().Replace("//", "/") + "/update"), marker);
     string[] args = { Unlicensed(Guid.NewGuid()) };
 
     using (new TestServer("2.5"))

@@ -16,6 +16,8 @@ public abstract class ChildTests : IDisposable
 
   public void Dispose() => Directory.Delete(folder, true);
 
+  internal string Unlicensed(Guid id) => Packed.Pack(Path.Combine(folder, "new.sec"), Packed.Pdf("Page"), ViewerTests.Key, id);
+
   internal static string ViewerTitle(string name) => name + " - " + ProgramEntry.productInfo.GetFormName();
 
   /// <summary>Closes the one dialog with this title and gives the exit code.</summary>
@@ -56,9 +58,7 @@ public class StartTests : ChildTests
   {
     using (TestServer server = new TestServer("1.0"))
     {
-      Guid id = Guid.NewGuid();
-      string unlicensed = Packed.Pack(Path.Combine(folder, "new.sec"), Packed.Pdf("Page"), ViewerTests.Key, id);
-      using (Desktop program = new Desktop(new[] { unlicensed }))
+      using (Desktop program = new Desktop(new[] { Unlicensed(Guid.NewGuid()) }))
         program.WaitForWindow(Activation);
       ApiRequest check = server.Requests.Single().Value;
       Assert.Equal("/api/version", server.Requests.Single().Key);

@@ -99,12 +99,7 @@ public class ViewerTests : IDisposable
     // the address was handed on.
     string marker = Path.Combine(folder, "opened");
     foreach (string address in new[] { "http:/localhost/page", "mailto:reader@localhost" })
-    {
-      string file = Path.Combine(folder, "bin", address);
-      Directory.CreateDirectory(Path.GetDirectoryName(file));
-      File.WriteAllText(file, "#!/bin/sh\necho \"$0\" >> '" + marker + "'\n");
-      Desktop.Run("chmod", "+x '" + file + "'");
-    }
+      Desktop.Recorder(Path.Combine(folder, "bin", address), marker);
     string path = Environment.GetEnvironmentVariable("PATH");
     Environment.SetEnvironmentVariable("PATH", Path.Combine(folder, "bin") + ":" + path);
     try
