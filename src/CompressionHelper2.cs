@@ -18,9 +18,9 @@ public sealed class CompressionHelper2
   {
     using (MemoryStream memoryStream = new MemoryStream(data))
     {
-      using (DeflateStream deflateStream = new DeflateStream((Stream) memoryStream, CompressionMode.Decompress))
+      using (DeflateStream deflateStream = new DeflateStream(memoryStream, CompressionMode.Decompress))
       {
-        using (StreamReader streamReader = new StreamReader((Stream) deflateStream))
+        using (StreamReader streamReader = new StreamReader(deflateStream))
           return streamReader.ReadToEnd();
       }
     }
@@ -30,9 +30,9 @@ public sealed class CompressionHelper2
   {
     using (MemoryStream memoryStream = new MemoryStream())
     {
-      using (DeflateStream deflateStream = new DeflateStream((Stream) memoryStream, CompressionMode.Compress))
+      using (DeflateStream deflateStream = new DeflateStream(memoryStream, CompressionMode.Compress))
       {
-        using (StreamWriter streamWriter = new StreamWriter((Stream) deflateStream, Encoding.ASCII))
+        using (StreamWriter streamWriter = new StreamWriter(deflateStream, Encoding.ASCII))
           streamWriter.Write(content);
         // Runs after the writer is disposed, which closes the deflate stream and writes its final
         // block; MemoryStream.ToArray still works on the closed stream.
@@ -54,12 +54,12 @@ public sealed class CompressionHelper2
         // Compressing wraps the output buffer and copies the input into it, while decompressing
         // wraps the input and copies out; disposing the GZip stream completes the output, so
         // ToArray follows the block.
-        using (GZipStream gzipStream = new GZipStream(mode == CompressionMode.Compress ? (Stream) destination : (Stream) input, mode))
+        using (GZipStream gzipStream = new GZipStream(mode == CompressionMode.Compress ? destination : input, mode))
         {
           if (mode == CompressionMode.Compress)
-            input.CopyTo((Stream) gzipStream);
+            input.CopyTo(gzipStream);
           else
-            gzipStream.CopyTo((Stream) destination);
+            gzipStream.CopyTo(destination);
         }
         return destination.ToArray();
       }

@@ -30,11 +30,11 @@ public sealed class ErrorHandler
   /// </summary>
   private static void ShowAndExit(string message1, string message2, string errCode, int exitCode)
   {
-    using (MessageForm form = new MessageForm("توجه", message1, message2, "خروج", (Action) (() => Environment.Exit(0)), "راهنما", (Action) (() =>
+    using (MessageForm form = new MessageForm("توجه", message1, message2, "خروج", () => Environment.Exit(0), "راهنما", () =>
     {
       ErrorHandler.OpenHelp(errCode);
       Environment.Exit(0);
-    })))
+    }))
       form.ShowDialog();
     Environment.Exit(exitCode);
   }
@@ -51,11 +51,11 @@ public sealed class ErrorHandler
   /// </summary>
   public static void ShowUpdateAvailable(float version)
   {
-    using (MessageForm form = new MessageForm("توجه", "کاربر گرامی نسخه جدید آماده دریافت می باشد.", string.Format("جهت دریافت نسخه {0} بر روی دکمه دریافت کلیک کنید.", (object) version), "دریافت", (Action) (() =>
+    using (MessageForm form = new MessageForm("توجه", "کاربر گرامی نسخه جدید آماده دریافت می باشد.", string.Format("جهت دریافت نسخه {0} بر روی دکمه دریافت کلیک کنید.", version), "دریافت", () =>
     {
       Process.Start(ProgramEntry.productInfo.GetWebsiteUrl() + "/update");
       Environment.Exit(0);
-    }), "خروج", (Action) (() => Environment.Exit(0))))
+    }, "خروج", () => Environment.Exit(0)))
       form.ShowDialog();
     Environment.Exit(0);
   }

@@ -21,7 +21,7 @@ public sealed class MessageBoxHelper
   {
     try
     {
-      string arguments = string.Format("vbscript:(MsgBox(\"{0}\",{1},\"{2}\"))(window.close)", (object) MessageBoxHelper.EscapeVbString(text), (object) (int) flags, (object) MessageBoxHelper.EscapeVbString(title));
+      string arguments = string.Format("vbscript:(MsgBox(\"{0}\",{1},\"{2}\"))(window.close)", MessageBoxHelper.EscapeVbString(text), (int) flags, MessageBoxHelper.EscapeVbString(title));
       Process.Start("mshta", arguments);
     }
     catch

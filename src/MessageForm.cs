@@ -25,20 +25,20 @@ public sealed class MessageForm : RightToLeftBaseForm
     this.secondButton.Text = button2Text;
     // Neither button closes the form itself, so the dialog stays open until an action ends it or
     // the user closes the window. A null action makes the click do nothing.
-    this.firstButton.Click += (EventHandler) ((sender, e) =>
+    this.firstButton.Click += (sender, e) =>
     {
       Action action = button1Action;
       if (action == null)
         return;
       action();
-    });
-    this.secondButton.Click += (EventHandler) ((sender, e) =>
+    };
+    this.secondButton.Click += (sender, e) =>
     {
       Action action = button2Action;
       if (action == null)
         return;
       action();
-    });
+    };
   }
 
   protected override void Dispose(bool disposing)
@@ -87,10 +87,10 @@ public sealed class MessageForm : RightToLeftBaseForm
     this.secondButton.UseVisualStyleBackColor = true;
     this.AutoScaleDimensions = new SizeF(6f, 13f);
     this.ClientSize = new Size(334, 113);
-    this.Controls.Add((Control) this.secondButton);
-    this.Controls.Add((Control) this.firstButton);
-    this.Controls.Add((Control) this.secondLabel);
-    this.Controls.Add((Control) this.firstLabel);
+    this.Controls.Add(this.secondButton);
+    this.Controls.Add(this.firstButton);
+    this.Controls.Add(this.secondLabel);
+    this.Controls.Add(this.firstLabel);
     this.Name = "FormMessage";
     this.Text = "خطا";
     this.ResumeLayout(false);

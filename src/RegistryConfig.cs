@@ -67,7 +67,7 @@ public sealed class RegistryConfig
   /// </summary>
   public bool SelfTest()
   {
-    string key = string.Format("{0}-{1}-{2}", (object) Guid.NewGuid(), (object) Guid.NewGuid(), (object) DateTime.Now.Ticks);
+    string key = string.Format("{0}-{1}-{2}", Guid.NewGuid(), Guid.NewGuid(), DateTime.Now.Ticks);
     byte[] numArray1 = new byte[HashingExtensions.Rng.Next(300, 600)];
     byte[] numArray2 = new byte[HashingExtensions.Rng.Next(400, 500)];
     HashingExtensions.Rng.NextBytes(numArray1);

@@ -99,10 +99,10 @@ public sealed class SerialActivationForm : RightToLeftBaseForm
     this.AutoScaleDimensions = new SizeF(6f, 13f);
     this.CancelButton = (IButtonControl) this.exitButton;
     this.ClientSize = new Size(334, 113);
-    this.Controls.Add((Control) this.exitButton);
-    this.Controls.Add((Control) this.activateButton);
-    this.Controls.Add((Control) this.serialTextBox);
-    this.Controls.Add((Control) this.serialLabel);
+    this.Controls.Add(this.exitButton);
+    this.Controls.Add(this.activateButton);
+    this.Controls.Add(this.serialTextBox);
+    this.Controls.Add(this.serialLabel);
     this.Name = "FormSerialActivation";
     this.Text = "فعال سازی";
     this.ResumeLayout(false);

@@ -19,7 +19,7 @@ internal sealed class SystemInfoCollector
   {
     XmlDocument xmlDocument = new XmlDocument();
     XmlDeclaration insertBefore = xmlDocument.CreateXmlDeclaration("1.0", "UTF-8", "yes");
-    xmlDocument.AppendChild((XmlNode) insertBefore);
+    xmlDocument.AppendChild(insertBefore);
     XmlElement element = xmlDocument.CreateElement("deviceInfoCollection");
     XmlAttribute attribute = xmlDocument.CreateAttribute("IsHyperV");
     // The attribute is appended even when the check throws, and it then appears with an empty
@@ -76,80 +76,80 @@ internal sealed class SystemInfoCollector
     }
     // The root is attached before the device groups are added, which is fine because the children
     // go onto the element itself and the serialized result is the same.
-    xmlDocument.AppendChild((XmlNode) element);
+    xmlDocument.AppendChild(element);
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.BIOS.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.BIOS.FindAll());
     }
     catch
     {
     }
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.BaseBoard.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.BaseBoard.FindAll());
     }
     catch
     {
     }
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.DiskDrive.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.DiskDrive.FindAll());
     }
     catch
     {
     }
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.Processor.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.Processor.FindAll());
     }
     catch
     {
     }
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.NetworkAdapter.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.NetworkAdapter.FindAll());
     }
     catch
     {
     }
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.PhysicalMemory.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.PhysicalMemory.FindAll());
     }
     catch
     {
     }
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.VideoController.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.VideoController.FindAll());
     }
     catch
     {
     }
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.SoundDevice.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.SoundDevice.FindAll());
     }
     catch
     {
     }
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.PointingDevice.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.PointingDevice.FindAll());
     }
     catch
     {
     }
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.Monitor.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.Monitor.FindAll());
     }
     catch
     {
     }
     try
     {
-      SystemInfoCollector.AppendItems(xmlDocument, (XmlNode) element, (DetectorBase[]) ProtectionContent.Keyboard.FindAll());
+      SystemInfoCollector.AppendItems(xmlDocument, element, ProtectionContent.Keyboard.FindAll());
     }
     catch
     {
@@ -175,12 +175,12 @@ internal sealed class SystemInfoCollector
       {
         XmlAttribute attribute = xml.CreateAttribute(field.Name);
         XmlAttribute xmlAttribute = attribute;
-        object obj = field.GetValue((object) item);
-        string str = obj != null ? obj.ToString() : (string) null;
+        object obj = field.GetValue(item);
+        string str = obj != null ? obj.ToString() : null;
         xmlAttribute.Value = str;
         element.Attributes.Append(attribute);
       }
-      parentNode.AppendChild((XmlNode) element);
+      parentNode.AppendChild(element);
     }
   }
 }

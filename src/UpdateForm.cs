@@ -19,7 +19,7 @@ public sealed class UpdateForm : RightToLeftBaseForm
   public UpdateForm()
   {
     this.InitializeComponent();
-    this.Shown += (EventHandler) ((sender, e) => this.CheckVersionAndLicense());
+    this.Shown += (sender, e) => this.CheckVersionAndLicense();
   }
 
   private void CheckVersionAndLicense()
@@ -63,7 +63,7 @@ public sealed class UpdateForm : RightToLeftBaseForm
     this.AutoScaleDimensions = new SizeF(6f, 13f);
     this.ClientSize = new Size(284, 61);
     this.ControlBox = false;
-    this.Controls.Add((Control) this.messageLabel);
+    this.Controls.Add(this.messageLabel);
     this.Name = "FormUpdate";
     this.Text = "بررسی نسخه";
     this.ResumeLayout(false);

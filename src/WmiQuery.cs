@@ -26,7 +26,7 @@ public static class WmiQuery<T> where T : DetectorBase, new()
         try
         {
           T obj = findByManagementObject(managementObject);
-          if ((object) obj != null)
+          if (obj != null)
             objList.Add(obj);
         }
         catch
@@ -37,7 +37,7 @@ public static class WmiQuery<T> where T : DetectorBase, new()
     }
   }
 
-  public static T[] Query(string queryString) => WmiQuery<T>.RunQuery(queryString, new Func<ManagementObject, T>(WmiQuery<T>.MapToObject));
+  public static T[] Query(string queryString) => WmiQuery<T>.RunQuery(queryString, WmiQuery<T>.MapToObject);
 
   public static T MapToObject(ManagementObject managementObject)
   {
@@ -52,7 +52,7 @@ public static class WmiQuery<T> where T : DetectorBase, new()
           string str = propertyValue.ToString();
           // Values longer than MaxValueLength are cut, so a 150-character value keeps its first
           // 100. A field with no matching WMI property throws here and keeps its default of null.
-          field.SetValue((object) instance, (object) (str.Length > WmiQuery<T>.MaxValueLength ? str.Substring(0, WmiQuery<T>.MaxValueLength) : str));
+          field.SetValue(instance, str.Length > WmiQuery<T>.MaxValueLength ? str.Substring(0, WmiQuery<T>.MaxValueLength) : str);
         }
       }
       catch

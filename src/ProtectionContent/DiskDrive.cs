@@ -2,7 +2,6 @@
  * Lists disk drives through WMI and keeps only those whose MediaType reads exactly Fixed hard disk
  * media; others map to null and are dropped.
  */
-using System;
 using System.Management;
 
 namespace ProtectionContent
@@ -14,7 +13,7 @@ namespace ProtectionContent
     public string SerialNumber;
     public string Size;
 
-    public static DiskDrive[] FindAll() => WmiQuery<DiskDrive>.RunQuery("Select * From Win32_DiskDrive", new Func<ManagementObject, DiskDrive>(DiskDrive.FindFixedHardDisk));
+    public static DiskDrive[] FindAll() => WmiQuery<DiskDrive>.RunQuery("Select * From Win32_DiskDrive", DiskDrive.FindFixedHardDisk);
 
     private static DiskDrive FindFixedHardDisk(ManagementObject managementObject)
     {
@@ -28,7 +27,7 @@ namespace ProtectionContent
       catch
       {
       }
-      return (DiskDrive) null;
+      return null;
     }
   }
 }

@@ -2,7 +2,6 @@
  * Lists network adapters through WMI but keeps only those whose PNPDeviceID starts with PCI\ or
  * BTH\. The rest map to null, and RunQuery drops them.
  */
-using System;
 using System.Management;
 
 namespace ProtectionContent
@@ -19,7 +18,7 @@ namespace ProtectionContent
     public string NetConnectionID;
     public string NetConnectionStatus;
 
-    public static NetworkAdapter[] FindAll() => WmiQuery<NetworkAdapter>.RunQuery("Select * From Win32_NetworkAdapter", new Func<ManagementObject, NetworkAdapter>(NetworkAdapter.FindNetworkAdapter));
+    public static NetworkAdapter[] FindAll() => WmiQuery<NetworkAdapter>.RunQuery("Select * From Win32_NetworkAdapter", NetworkAdapter.FindNetworkAdapter);
 
     private static NetworkAdapter FindNetworkAdapter(ManagementObject managementObject)
     {
@@ -29,7 +28,7 @@ namespace ProtectionContent
         if (property != null)
         {
           if (property.Value == null)
-            return (NetworkAdapter) null;
+            return null;
           string deviceId = property.Value.ToString();
           // An ID beginning USB\, for example, is rejected, as is an adapter whose PNPDeviceID
           // value is null. A missing property throws, is caught and also gives null.
@@ -40,7 +39,7 @@ namespace ProtectionContent
       catch
       {
       }
-      return (NetworkAdapter) null;
+      return null;
     }
   }
 }
