@@ -25,20 +25,8 @@ public sealed class MessageForm : RightToLeftBaseForm
     this.secondButton.Text = button2Text;
     // Neither button closes the form itself, so the dialog stays open until an action ends it or
     // the user closes the window. A null action makes the click do nothing.
-    this.firstButton.Click += (sender, e) =>
-    {
-      Action action = button1Action;
-      if (action == null)
-        return;
-      action();
-    };
-    this.secondButton.Click += (sender, e) =>
-    {
-      Action action = button2Action;
-      if (action == null)
-        return;
-      action();
-    };
+    this.firstButton.Click += (sender, e) => button1Action?.Invoke();
+    this.secondButton.Click += (sender, e) => button2Action?.Invoke();
   }
 
   protected override void Dispose(bool disposing)

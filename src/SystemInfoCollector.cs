@@ -174,10 +174,7 @@ internal sealed class SystemInfoCollector
       foreach (System.Reflection.FieldInfo field in item.GetType().GetFields())
       {
         XmlAttribute attribute = xml.CreateAttribute(field.Name);
-        XmlAttribute xmlAttribute = attribute;
-        object obj = field.GetValue(item);
-        string str = obj != null ? obj.ToString() : null;
-        xmlAttribute.Value = str;
+        attribute.Value = field.GetValue(item)?.ToString();
         element.Attributes.Append(attribute);
       }
       parentNode.AppendChild(element);
