@@ -10,10 +10,6 @@ using System.Text;
 
 public sealed class CompressionHelper2
 {
-  public CompressionHelper2()
-  {
-  }
-
   public static string DecompressToString(byte[] data)
   {
     using (MemoryStream memoryStream = new MemoryStream(data))

@@ -8,10 +8,6 @@ using System.Diagnostics;
 
 public sealed class ErrorHandler
 {
-  public ErrorHandler()
-  {
-  }
-
   private static readonly string FileNotFoundCode = "noFile";
   private static readonly string NoInternetCode = "noInternet";
   private static readonly string InvalidHashCode = "invalidHash";

@@ -8,10 +8,6 @@ using System.Diagnostics;
 
 public sealed class MessageBoxHelper
 {
-  public MessageBoxHelper()
-  {
-  }
-
   public static void ShowError(string text)
   {
     MessageBoxHelper.ShowMessage("خطا", "کاربر گرامی: " + text, MessageFlags.Exclamation | MessageFlags.SystemModal | MessageFlags.Right | MessageFlags.RtlReading);
