@@ -12,23 +12,23 @@ public sealed class MemoryPatchChecker
   private readonly IntPtr moduleHandle;
   private readonly string functionName;
 
-  public MemoryPatchChecker(IntPtr moduleHandle, string functionName, int dump = 40)
+  public MemoryPatchChecker(IntPtr moduleHandle, string functionName, int byteCount = 40)
   {
     this.moduleHandle = moduleHandle;
     this.functionName = functionName;
-    this.originalBytes = this.ReadFunctionBytes(dump);
+    this.originalBytes = this.ReadFunctionBytes(byteCount);
   }
 
   private byte[] ReadFunctionBytes(int count)
   {
-    byte[] numArray = new byte[count];
+    byte[] buffer = new byte[count];
     IntPtr currentProcess = Process.GetCurrentProcess().Handle;
     IntPtr procAddress = NativeMethods.GetProcAddress(this.moduleHandle, this.functionName);
     IntPtr bytesRead;
-    if (!NativeMethods.ReadProcessMemory(currentProcess, procAddress, numArray, count, out bytesRead))
+    if (!NativeMethods.ReadProcessMemory(currentProcess, procAddress, buffer, count, out bytesRead))
       throw new Exception("Init failed!");
     NativeMethods.CloseHandle(currentProcess);
-    return numArray;
+    return buffer;
   }
 
   /// <summary>

@@ -68,19 +68,19 @@ public sealed class RegistryConfig
   public bool SelfTest()
   {
     string key = string.Format("{0}-{1}-{2}", Guid.NewGuid(), Guid.NewGuid(), DateTime.Now.Ticks);
-    byte[] numArray1 = new byte[HashingExtensions.Rng.Next(300, 600)];
-    byte[] numArray2 = new byte[HashingExtensions.Rng.Next(400, 500)];
-    HashingExtensions.Rng.NextBytes(numArray1);
-    HashingExtensions.Rng.NextBytes(numArray2);
-    string str;
-    using (Rfc2898DeriveBytes rfc2898DeriveBytes = new Rfc2898DeriveBytes(numArray2, numArray1, HashingExtensions.Rng.Next(10000, 11000)))
-      str = Encoding.ASCII.GetString(rfc2898DeriveBytes.GetBytes(HashingExtensions.Rng.Next(30, 50)));
+    byte[] salt = new byte[HashingExtensions.Rng.Next(300, 600)];
+    byte[] password = new byte[HashingExtensions.Rng.Next(400, 500)];
+    HashingExtensions.Rng.NextBytes(salt);
+    HashingExtensions.Rng.NextBytes(password);
+    string value;
+    using (Rfc2898DeriveBytes rfc2898DeriveBytes = new Rfc2898DeriveBytes(password, salt, HashingExtensions.Rng.Next(10000, 11000)))
+      value = Encoding.ASCII.GetString(rfc2898DeriveBytes.GetBytes(HashingExtensions.Rng.Next(30, 50)));
     try
     {
-      this[key] = str;
-      string source = this[key];
+      this[key] = value;
+      string stored = this[key];
       this.DeleteValue(key);
-      return source == str;
+      return stored == value;
     }
     catch
     {

@@ -18,8 +18,8 @@ internal sealed class SystemInfoCollector
   internal static string CollectSystemInfo()
   {
     XmlDocument xmlDocument = new XmlDocument();
-    XmlDeclaration insertBefore = xmlDocument.CreateXmlDeclaration("1.0", "UTF-8", "yes");
-    xmlDocument.AppendChild(insertBefore);
+    XmlDeclaration declaration = xmlDocument.CreateXmlDeclaration("1.0", "UTF-8", "yes");
+    xmlDocument.AppendChild(declaration);
     XmlElement element = xmlDocument.CreateElement("deviceInfoCollection");
     XmlAttribute attribute = xmlDocument.CreateAttribute("IsHyperV");
     // The attribute is appended even when the check throws, and it then appears with an empty
