@@ -55,7 +55,7 @@ public sealed class ProductKeyBlob
         {
             // The reads must follow ToBytes' write order exactly: 16+8+8+2+16+8+16+2 adds up to
             // the 76 checked above.
-            SetId(reader.ReadBytes(16));
+            SetId(reader.ReadBytes(_Id.Length));
             SetHashDecrypted(reader.ReadUInt64());
             SetHashEncrypted(reader.ReadUInt64());
             SetProductId(reader.ReadUInt16());
