@@ -68,7 +68,7 @@ internal sealed class SystemInfoCollector
       attribute.Value = installInfo.GetProductName();
       element.Attributes.Append(attribute);
       attribute = xmlDocument.CreateAttribute("OSInstallDate");
-      attribute.Value = CompressionHelper.ToTimestampText(installInfo.GetInstallDate());
+      attribute.Value = UnixTime.ToTimestampText(installInfo.GetInstallDate());
       element.Attributes.Append(attribute);
     }
     catch

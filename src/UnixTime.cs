@@ -3,7 +3,7 @@
  */
 using System;
 
-public static class CompressionHelper
+public static class UnixTime
 {
   public static string ToTimestampText(DateTime dateTime) => ((int) (dateTime - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds).ToString();
 }
