@@ -156,7 +156,7 @@ internal sealed class SystemInfoCollector
     }
     // The whole document, including the declaration, is serialized with OuterXml and compressed
     // with raw deflate before the final conversion.
-    return HashingExtensions.ToHexString(CompressionHelper2.CompressString(xmlDocument.OuterXml));
+    return HashingExtensions.ToHexString(CompressionHelper.CompressString(xmlDocument.OuterXml));
   }
 
   /// <summary>

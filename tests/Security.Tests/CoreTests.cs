@@ -39,9 +39,9 @@ public class CoreTests
   {
     string text = "<deviceInfoCollection IsHyperV=\"no\" />";
 
-    Assert.Equal(text, CompressionHelper2.DecompressFromBase64(CompressionHelper2.CompressToBase64(text)));
+    Assert.Equal(text, CompressionHelper.DecompressFromBase64(CompressionHelper.CompressToBase64(text)));
     Assert.Equal(text, text.CompressToBase64().DecompressFromBase64());
-    Assert.Equal(text, CompressionHelper2.DecompressToString(CompressionHelper2.CompressString(text)));
+    Assert.Equal(text, CompressionHelper.DecompressToString(CompressionHelper.CompressString(text)));
   }
 
   internal static XmlElement Fingerprint()

@@ -8,7 +8,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 
-public sealed class CompressionHelper2
+public sealed class CompressionHelper
 {
   public static string DecompressToString(byte[] data)
   {
@@ -37,9 +37,9 @@ public sealed class CompressionHelper2
     }
   }
 
-  public static string CompressToBase64(string input) => Convert.ToBase64String(CompressionHelper2.ProcessGZip(Encoding.ASCII.GetBytes(input), CompressionMode.Compress));
+  public static string CompressToBase64(string input) => Convert.ToBase64String(CompressionHelper.ProcessGZip(Encoding.ASCII.GetBytes(input), CompressionMode.Compress));
 
-  public static string DecompressFromBase64(string input) => Encoding.ASCII.GetString(CompressionHelper2.ProcessGZip(Convert.FromBase64String(input), CompressionMode.Decompress));
+  public static string DecompressFromBase64(string input) => Encoding.ASCII.GetString(CompressionHelper.ProcessGZip(Convert.FromBase64String(input), CompressionMode.Decompress));
 
   public static byte[] ProcessGZip(byte[] data, CompressionMode mode)
   {
