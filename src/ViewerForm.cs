@@ -134,13 +134,13 @@ public sealed class ViewerForm : Form
             // The license's Keys string is Base64. Its decoded bytes are the key that UnpackFile
             // uses, with memoryStream as the output.
             byte[] keypdf = Convert.FromBase64String(ProgramEntry.licenseData.GetLicense().Keys);
-            int num = SecureFileLoader.UnpackFile(ProgramEntry.licenseData.GetPath(), memoryStream, keypdf);
+            int unpackResult = SecureFileLoader.UnpackFile(ProgramEntry.licenseData.GetPath(), memoryStream, keypdf);
             // UnpackFile's return values -1 and -2 each lead to their own error message.
-            if (num == -1)
+            if (unpackResult == -1)
             {
                 ErrorHandler.ShowCorruptFile();
             }
-            if (num == -2)
+            if (unpackResult == -2)
             {
                 ErrorHandler.ShowDisplayError();
             }
